@@ -1,0 +1,137 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Networking;
+
+public partial class ServerController : NetworkBehaviour
+{
+
+    public NetworkInstanceId thisNetID;
+
+    public PlaneController planeController;
+    // Use this for initialization
+    void Start()
+    {
+        _syncPlayerStats.Callback = OnListChanged;
+        planeController = gameObject.GetComponent<PlaneController>();
+        thisNetID = planeController.netId;
+
+        // Search for all game objects with the NonLocalPlayer tag and add to the server sync list
+        List<GameObject> pC = new List<GameObject>(GameObject.FindGameObjectsWithTag("NonLocalPlayer"));
+        pC.Add(gameObject);
+
+        for (int i = 0; i < pC.ToArray().Length; i++)
+        {
+            GameObject k = pC.ToArray()[i];
+            if (isServer == true)
+            {
+
+                if (k.layer != 11)
+                {
+                    PlaneController planeController = k.GetComponent<PlaneController>();
+                    AddPlayer(_syncPlayerStats, planeController.netId, false, planeController.eL.gameObject.GetComponent<PlaneCollisionController>().isAttached, planeController.body.gameObject.GetComponent<PlaneCollisionController>().isAttached, planeController.propellorTR.gameObject.GetComponent<PlaneCollisionController>().isAttached,
+                    planeController.wing.gameObject.GetComponent<PlaneCollisionController>().isAttached, planeController.rudder.gameObject.GetComponent<PlaneCollisionController>().isAttached, planeController.score);
+                }
+
+            }
+        }
+
+
+
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        List<GameObject> pC = new List<GameObject>(GameObject.FindGameObjectsWithTag("NonLocalPlayer"));
+        int l = 0;
+        for (int i = 0; i < pC.ToArray().Length; i++)
+        {
+            GameObject k = pC.ToArray()[i];
+            PlaneController planeController = k.GetComponent<PlaneController>();
+            if (k.layer != 11)
+            {
+                if (!_syncPlayerStats.ToList().Any(x => x.playerID == planeController.netId))
+                {
+
+                    if (isServer == true)
+
+                    {
+                        AddPlayer(_syncPlayerStats, planeController.netId, false, planeController.eL.gameObject.GetComponent<PlaneCollisionController>().isAttached,
+                        planeController.body.gameObject.GetComponent<PlaneCollisionController>().isAttached, planeController.propellorTR.gameObject.GetComponent<PlaneCollisionController>().isAttached,
+                        planeController.wing.gameObject.GetComponent<PlaneCollisionController>().isAttached, planeController.rudder.gameObject.GetComponent<PlaneCollisionController>().isAttached, planeController.score);
+
+                    }
+
+                }
+            }
+
+            l++;
+        }
+    }
+
+    [Command]
+    private void CmdAddPlayer(SyncListPlayerStatList sL, NetworkInstanceId idIn, bool aliveIn, bool eAIN, bool bAIN, bool pAIN, bool wAIN, bool rAIN, int scoreIn)
+    {
+        AddPlayer(sL, idIn, aliveIn, eAIN, bAIN, pAIN, wAIN, rAIN, scoreIn);
+    }
+
+    void AddPlayer(SyncListPlayerStatList sL, NetworkInstanceId idIn, bool aliveIn, bool eAIN, bool bAIN, bool pAIN, bool wAIN, bool rAIN, int scoreIn)
+    {
+        PlayerStatList item = new PlayerStatList
+        {
+            playerID = idIn,
+            isAlive = aliveIn,
+            eA = eAIN,
+            bA = bAIN,
+            pA = pAIN,
+            wA = wAIN,
+            rA = rAIN,
+            score = scoreIn,
+        };
+
+        sL.Add(item);
+    }
+
+   
+
+    [Command]
+    private void CmdUpdatePlayerSettings(PlayerStatList pSL)
+    {
+        try
+        {
+            int i = _syncPlayerStats.IndexOf(_syncPlayerStats.ToList().Find(x => x.playerID == pSL.playerID));
+            _syncPlayerStats.RemoveAt(i);
+        } catch
+        {
+
+        }
+       
+
+        _syncPlayerStats.Add(pSL);
+
+    }
+
+    public void UpdatePlayerSettings(PlayerStatList _pSL)
+    {
+        CmdUpdatePlayerSettings(_pSL);
+    }
+
+public struct PlayerStatList
+    {
+         public NetworkInstanceId playerID;
+         public bool isAlive;
+         public bool eA;
+         public bool bA;
+         public bool pA;
+         public bool wA;
+         public bool rA;
+         public int score;
+    }
+
+
+
+    public class SyncListPlayerStatList : SyncListStruct<PlayerStatList> { }
+   public SyncListPlayerStatList _syncPlayerStats = new SyncListPlayerStatList();
+
+}
