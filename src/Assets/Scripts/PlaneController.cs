@@ -697,7 +697,7 @@ private void Start()
             BulletController BC = oT.GetComponent<BulletController>();
             PlaneController bPC = plane.GetComponent<PlaneController>();
             BC.planeController = bPC;
-            BC.NetworksenderID = senderID;
+            BC.senderID = senderID;
 
             //Spawn the bullet
             NetworkServer.Spawn(oT);

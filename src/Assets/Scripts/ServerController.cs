@@ -117,6 +117,34 @@ public partial class ServerController : NetworkBehaviour
         CmdUpdatePlayerSettings(_pSL);
     }
 
+    // Hands an added or set entry on to its player's plane: score, alive, and which parts are shown
+    void OnListChanged(SyncListPlayerStatList.Operation op, int index)
+    {
+        if (op == SyncListPlayerStatList.Operation.OP_REMOVEAT)
+        {
+            return;
+        }
+        PlayerStatList stats = _syncPlayerStats[index];
+
+        List<GameObject> pC = new List<GameObject>(GameObject.FindGameObjectsWithTag("NonLocalPlayer"));
+        pC.Add(gameObject);
+
+        foreach (GameObject k in pC)
+        {
+            PlaneController planeController = k.GetComponent<PlaneController>();
+            if (k.layer != 11 && planeController.netId == stats.playerID)
+            {
+                planeController.score = stats.score;
+                planeController.isAlive = stats.isAlive;
+                planeController.eL.gameObject.SetActive(stats.eA);
+                planeController.body.gameObject.SetActive(stats.bA);
+                planeController.propellorTR.gameObject.SetActive(stats.pA);
+                planeController.wing.gameObject.SetActive(stats.wA);
+                planeController.rudder.gameObject.SetActive(stats.rA);
+            }
+        }
+    }
+
 public struct PlayerStatList
     {
          public NetworkInstanceId playerID;
