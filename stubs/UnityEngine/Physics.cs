@@ -55,11 +55,13 @@ namespace UnityEngine
             AddTorque(new Vector3(Numerics.Vector3.Cross((position - transform.position).n, force.n)));
         }
 
-        // One fixed step: gravity, drag, then move and turn by the velocities
+        // One fixed step: gravity, drag, then move and turn by the velocities; a kinematic body stands still
         internal void Step()
         {
             if (isKinematic)
             {
+                velocity = Vector3.zero;
+                angularVelocity = Vector3.zero;
                 return;
             }
             float dt = Time.fixedDeltaTime;

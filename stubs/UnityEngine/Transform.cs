@@ -27,6 +27,10 @@ namespace UnityEngine
 
         public void SetParent(Transform newParent)
         {
+            if (newParent == parentTransform)
+            {
+                return;
+            }
             Vector3 worldPosition = position;
             Quaternion worldRotation = rotation;
             Link(newParent);
