@@ -147,7 +147,7 @@ public class JobTests
     [Fact]
     public void Targets_appear_every_thirty_seconds_fly_and_go()
     {
-        new GameScene();
+        GameScene scene = new GameScene();
         GameObject first = Play.Target();
         Assert.Equal(600f, first.transform.position.y, 3);
         Assert.InRange(first.transform.position.x, -1010f, 2010f);
@@ -157,6 +157,10 @@ public class JobTests
         GameObject second = GameObject.FindGameObjectsWithTag("NonLocalPlayer").Single(t => t.layer == 11 && t != first);
         Host.Contact(second, new GameObject("Rock"));
         Assert.True(second == null);
+        //A client's copy, made from the prefab as its spawn message would, leaves the going to the server
+        GameObject seen = Object.Instantiate(scene.game.targetObject);
+        Host.Frame();
+        Host.Contact(seen, new GameObject("Rock"));
         Play.Frames(4500);
         Assert.True(first == null);
     }

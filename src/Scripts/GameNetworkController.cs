@@ -48,9 +48,9 @@ public class GameNetworkController : NetworkBehaviour {
         {
             Vector3 pos = new Vector3(Random.Range(-1000, 2000), 600.0f, Random.Range(-1000, 2000));
             GameObject target = Instantiate(targetObject);
-            NetworkServer.Spawn(target);
             target.transform.position = pos;
             target.transform.eulerAngles = new Vector3(0, Random.Range(0, 360), 0);
+            NetworkServer.Spawn(target);
             target.GetComponent<NetworkTargetController>().gameNetworkController = this;
             yield return new WaitForSeconds(30);
         }

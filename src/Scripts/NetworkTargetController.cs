@@ -27,13 +27,20 @@ public class NetworkTargetController : MonoBehaviour {
 
     void OnCollisionEnter(Collision other)
     {
-        gameNetworkController.DestroyObject(gameObject);
+        //Only the server's copy holds the controller; its destroy reaches the clients
+        if (gameNetworkController != null)
+        {
+            gameNetworkController.DestroyObject(gameObject);
+        }
     }
 
     IEnumerator TimeDestroy()
     {
         yield return new WaitForSeconds(120);
-        gameNetworkController.DestroyObject(gameObject);
+        if (gameNetworkController != null)
+        {
+            gameNetworkController.DestroyObject(gameObject);
+        }
     }
 
 
