@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Networking;
 
-public partial class ServerController : NetworkBehaviour
+public class ServerController : NetworkBehaviour
 {
 
     public NetworkInstanceId thisNetID;
@@ -17,18 +17,18 @@ public partial class ServerController : NetworkBehaviour
         thisNetID = planeController.netId;
 
         // Search for all game objects with the NonLocalPlayer tag and add to the server sync list
-        List<GameObject> pC = new List<GameObject>(GameObject.FindGameObjectsWithTag("NonLocalPlayer"));
-        pC.Add(gameObject);
+        List<GameObject> players = new List<GameObject>(GameObject.FindGameObjectsWithTag("NonLocalPlayer"));
+        players.Add(gameObject);
 
-        for (int i = 0; i < pC.ToArray().Length; i++)
+        for (int i = 0; i < players.Count; i++)
         {
-            GameObject k = pC.ToArray()[i];
+            GameObject player = players[i];
             if (isServer == true)
             {
 
-                if (k.layer != 11)
+                if (player.layer != 11)
                 {
-                    PlaneController planeController = k.GetComponent<PlaneController>();
+                    PlaneController planeController = player.GetComponent<PlaneController>();
                     AddPlayer(_syncPlayerStats, planeController.netId, false, planeController.eL.gameObject.GetComponent<PlaneCollisionController>().isAttached, planeController.body.gameObject.GetComponent<PlaneCollisionController>().isAttached, planeController.propellorTR.gameObject.GetComponent<PlaneCollisionController>().isAttached,
                     planeController.wing.gameObject.GetComponent<PlaneCollisionController>().isAttached, planeController.rudder.gameObject.GetComponent<PlaneCollisionController>().isAttached, planeController.score);
                 }
@@ -43,13 +43,12 @@ public partial class ServerController : NetworkBehaviour
     // Update is called once per frame
     void Update()
     {
-        List<GameObject> pC = new List<GameObject>(GameObject.FindGameObjectsWithTag("NonLocalPlayer"));
-        int l = 0;
-        for (int i = 0; i < pC.ToArray().Length; i++)
+        List<GameObject> players = new List<GameObject>(GameObject.FindGameObjectsWithTag("NonLocalPlayer"));
+        for (int i = 0; i < players.Count; i++)
         {
-            GameObject k = pC.ToArray()[i];
-            PlaneController planeController = k.GetComponent<PlaneController>();
-            if (k.layer != 11)
+            GameObject player = players[i];
+            PlaneController planeController = player.GetComponent<PlaneController>();
+            if (player.layer != 11)
             {
                 if (!_syncPlayerStats.ToList().Any(x => x.playerID == planeController.netId))
                 {
@@ -65,8 +64,6 @@ public partial class ServerController : NetworkBehaviour
 
                 }
             }
-
-            l++;
         }
     }
 
@@ -126,13 +123,13 @@ public partial class ServerController : NetworkBehaviour
         }
         PlayerStatList stats = _syncPlayerStats[index];
 
-        List<GameObject> pC = new List<GameObject>(GameObject.FindGameObjectsWithTag("NonLocalPlayer"));
-        pC.Add(gameObject);
+        List<GameObject> players = new List<GameObject>(GameObject.FindGameObjectsWithTag("NonLocalPlayer"));
+        players.Add(gameObject);
 
-        foreach (GameObject k in pC)
+        foreach (GameObject player in players)
         {
-            PlaneController planeController = k.GetComponent<PlaneController>();
-            if (k.layer != 11 && planeController.netId == stats.playerID)
+            PlaneController planeController = player.GetComponent<PlaneController>();
+            if (player.layer != 11 && planeController.netId == stats.playerID)
             {
                 planeController.score = stats.score;
                 planeController.isAlive = stats.isAlive;
