@@ -86,28 +86,28 @@ public class CameraController : MonoBehaviour {
         {
             for (int i = 0; i < playerPos.x; i = i + 1000)
             {
-                coordinatesX = (float)i;
+                coordinatesX = i;
             }
         }
         else if (Mathf.Sign(playerPos.x) == -1.0f)
         {
             for (int i = 0; i >= playerPos.x ; i = i - 1000)
             {
-                coordinatesX = (float)i - 1000.0f;
+                coordinatesX = i - 1000.0f;
             }
         }
         if (Mathf.Sign(playerPos.z) == 1.0f)
         {
             for (int i = 0; i < playerPos.z; i = i + 1000)
             {
-                coordinatesZ = (float)i;
+                coordinatesZ = i;
             }
         }
         else if (Mathf.Sign(playerPos.z) == -1.0f)
         {
             for (int i = 0; i >= playerPos.z; i = i - 1000)
             {
-                coordinatesZ = (float)i - 1000.0f;
+                coordinatesZ = i - 1000.0f;
             }
         }
 

@@ -596,8 +596,7 @@ private void Start()
         {
             yAng = yAng + 180f;
         }
-        float ang = yAng;
-        Vector3 newRot = new Vector3(0f, ang, 0f);
+        Vector3 newRot = new Vector3(0f, yAng, 0f);
 
         return new Vector3[] { newPos, newRot };
     }
@@ -793,7 +792,7 @@ private void Start()
             {
                 //Otherwise if the player doesn't have a plane controller, but has a target controller (Missles and Targets)
                 //Get their velocity
-                vel = (player.GetComponent<NetworkTargetController>()).rb.velocity;
+                vel = player.GetComponent<NetworkTargetController>().rb.velocity;
             }
 
             //Gets the distance to the enemy, and devides by the average bullet speed plus your speed
@@ -975,7 +974,7 @@ private void Start()
     void ChangeScore(int num)
     {
         //Creates a copy of the server list with the PlayerStatList that matches your stat list
-        int indexOfStat = sC._syncPlayerStats.IndexOf((sC._syncPlayerStats).ToList().Find(x => x.playerID == netId));
+        int indexOfStat = sC._syncPlayerStats.IndexOf(sC._syncPlayerStats.ToList().Find(x => x.playerID == netId));
         ServerController.PlayerStatList tempPSL = sC._syncPlayerStats[indexOfStat];
 
         //Changes the score of the temporary list, and then updates the main server list with the new one
