@@ -99,11 +99,11 @@ public class PlaneCollisionController : MonoBehaviour {
         pC.rb.isKinematic = true;
         cam.isCrashed = true;
 
-        foreach (Transform plane in transform.parent.transform)
+        foreach (Transform part in transform.parent)
         {
-            if (plane.name != "Body" && plane.name != "Main Camera" && plane.name != "Canvas")
+            if (part.name != "Body" && part.name != "Main Camera" && part.name != "Canvas")
             {
-                PlaneCollisionController tempController = plane.GetComponent<PlaneCollisionController>();
+                PlaneCollisionController tempController = part.GetComponent<PlaneCollisionController>();
                 if (tempController.isAttached)
                 {
                     tempController.isAttached = false;
