@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The rules and branches that the jobs rest on
+// The rules and branches that the game rests on
 public class RuleTests
 {
     [Fact]

@@ -6,8 +6,8 @@ using Xunit;
 // The host's scene is one per process
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-// One test for each job in the game, through the scene that the example plays
-public class JobTests
+// One test for each thing the game does, through the scene that the example plays
+public class GameTests
 {
     [Fact]
     public void Flying_steps_the_throttle_swaps_meshes_and_moves_the_plane()
